@@ -1,0 +1,14 @@
+using System;
+
+namespace HDWallpaper.Dependencies
+{
+    public interface IDownloadService
+    {
+        void DownloadImage(string fileName, Byte[] imageData);
+        /// <summary>
+        /// Raised by the platform implementation to give notice when a download finishes.
+        /// </summary>
+        event EventHandler<DownloadCompletedEventArgs> DownloadCompleted;
+    }
+
+}
