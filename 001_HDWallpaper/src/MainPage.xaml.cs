@@ -15,9 +15,9 @@ namespace HDWallpaper
     
         /// <summary>
         /// {0} is the 1-based page number and {1} the category query; each page asks for up to 30
-        /// results.
+        /// results. HDWALLPAPER_SEARCH_HOST, when set, replaces the service's scheme, host and port.
         /// </summary>
-        string SearchUrl = "https://api.unsplash.com/search/photos?page={0}&query={1}&per_page=30&client_id=YOUR_UNSPLASH_ACCESS_KEY";
+        string SearchUrl = (Environment.GetEnvironmentVariable("HDWALLPAPER_SEARCH_HOST") ?? "https://api.unsplash.com") + "/search/photos?page={0}&query={1}&per_page=30&client_id=YOUR_UNSPLASH_ACCESS_KEY";
         /// <summary>
         /// Next page to request; it rises after each completed load, whether it succeeded or
         /// failed.
@@ -244,6 +244,7 @@ namespace HDWallpaper
         {
             if (App.IsPopupOpen)
             {
+                App.IsPopupOpen = false;
                 System.Threading.Tasks.Task.Run(() =>  PopupNavigation.Instance.PopAllAsync() );
 
                 return true;

@@ -1,12 +1,21 @@
 using System;
+using System.Collections.Generic;
 
 namespace HDWallpaper
 {
     /// <summary>
+    /// The search response: one page of matching photos.
+    /// </summary>
+    public class Wallpaper
+    {
+        public List<Result> results { get; set; }
+    }
+
+    /// <summary>
     /// Shape of one search photo in the service's JSON; property names follow the JSON keys for
     /// Newtonsoft mapping.
     /// </summary>
-    public class Wallpaper1
+    public class Result
     {
         public string id { get; set; }
         public DateTime created_at { get; set; }
