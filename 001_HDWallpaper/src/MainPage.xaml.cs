@@ -146,8 +146,8 @@ namespace HDWallpaper
             var qParam = string.Format(SearchUrl, index, SearchParam);
             try
             {
-                // The continuation runs on the UI thread because it adds views, so its faults do
-                // not reach the surrounding catch.
+                // The continuation runs on the UI thread because it adds views; its faults reach
+                // the catch below through the await.
                 await ServiceHandler.Get<Wallpaper>(qParam).ContinueWith(t =>
                 {
                     if (t.IsFaulted)
@@ -209,7 +209,11 @@ namespace HDWallpaper
             }
             catch (Exception ex)
             {
-                Console.Write(ex.InnerException);
+                // A fault while building the tiles ends the load as a failed request does.
+                Console.Write(ex);
+                activityIndicator.IsRunning = false;
+                activityIndicator.IsVisible = false;
+                pageIndex++;
             }
         }
 

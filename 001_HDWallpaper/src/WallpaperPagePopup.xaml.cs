@@ -29,11 +29,21 @@ namespace HDWallpaper
 
             WallpaperImage.Source = new System.Uri(this.Wallpaper.urls.regular);
             WallpaperImage.WidthRequest = App.ScreenWidth-42; 
+        }
 
-            // The handler is attached to the shared download service each time a popup is built,
-            // and it is never removed in the shown code.
+        // The handler is attached to the shared download service while the popup shows, and
+        // removed when it goes, so closed popups neither toast nor stay alive.
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
             DependencyService.Get<IDownloadService>().DownloadCompleted +=
                 new EventHandler<DownloadCompletedEventArgs>(WallpaperPagePopup_DownloadCompleted);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            DependencyService.Get<IDownloadService>().DownloadCompleted -= WallpaperPagePopup_DownloadCompleted;
         }
 
         protected override void OnAppearingAnimationBegin()
@@ -136,12 +146,22 @@ namespace HDWallpaper
             Loader.IsVisible = true;
 
             // Fetching the full image and setting the wallpaper run off the UI thread, so the
-            // loader stays responsive.
-            await Task.Run(() =>
+            // loader stays responsive. On a failure the loader hides and the popup stays open.
+            try
             {
-                Stream streamA = ServiceHandler.GetStreamFromUrl(Wallpaper.urls.full);
-                DependencyService.Get<IWallpaper>().SetWallpaper(streamA);
-            });
+                await Task.Run(() =>
+                {
+                    Stream streamA = ServiceHandler.GetStreamFromUrl(Wallpaper.urls.full);
+                    DependencyService.Get<IWallpaper>().SetWallpaper(streamA);
+                });
+            }
+            catch (System.Exception ex)
+            {
+                System.Console.Write(ex);
+                Loader.IsRunning = false;
+                Loader.IsVisible = false;
+                return;
+            }
 
             // The loader stays up a fixed 3 seconds after the wallpaper call returns, and then
             // every popup closes.
@@ -221,16 +241,16 @@ namespace HDWallpaper
             }
         }
 
-        private void BtnDownload_Tapped(object sender, EventArgs e)
+        private async void BtnDownload_Tapped(object sender, EventArgs e)
         {
             try
             {
                 ShowToastMessage("File downloading...");
 
-                Task.Yield();
-                // The work is started but not awaited, so the catch below does not see download
-                // failures; the result reaches the user through DownloadCompleted.
-                Task.Run(() =>
+                await Task.Yield();
+                // A saved download reaches the user through DownloadCompleted; a failed fetch
+                // reaches the catch below.
+                await Task.Run(() =>
                 {
                     using (var webClient = new WebClient())
                     {
@@ -245,6 +265,7 @@ namespace HDWallpaper
             catch (System.Exception ex)
             {
                 System.Console.Write(ex.InnerException);
+                ShowToastMessage("Downloading Failed.");
             }
         }
 

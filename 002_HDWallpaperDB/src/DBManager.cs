@@ -16,6 +16,7 @@ namespace HDWallpaperDB
 
         SQLiteConnection Connection;
         static DBManager<T> _instance;
+        static readonly object InstanceLock = new object();
 
         public object SyncObject = new object();
         public DBManager()
@@ -30,10 +31,13 @@ namespace HDWallpaperDB
         {
             get
             {
-                // The check is unlocked, so two threads arriving first may each open a connection.
-                if (_instance == null)
+                // The check is locked, so two threads arriving first share one connection.
+                lock (InstanceLock)
                 {
-                    _instance = new DBManager<T>();
+                    if (_instance == null)
+                    {
+                        _instance = new DBManager<T>();
+                    }
                 }
 
                 return _instance;

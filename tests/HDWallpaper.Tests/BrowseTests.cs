@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using HDWallpaper.Platform;
 using Xamarin.Forms;
 using Xunit;
@@ -71,6 +74,25 @@ namespace HDWallpaper.Tests
                 page = OpenCategory("Winter");
                 Assert.Empty(Ui(() => page.Descendants().OfType<Label>().ToList()));
                 Assert.Empty(Tiles(page));
+
+                // An answer with no list of results ends the load as a failure does.
+                var listener = new HttpListener();
+                var host = $"http://127.0.0.1:{FreePort()}";
+                listener.Prefixes.Add(host + "/");
+                listener.Start();
+                Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        var context = await listener.GetContextAsync();
+                        context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("{}"));
+                        context.Response.Close();
+                    }
+                });
+                Environment.SetEnvironmentVariable("HDWALLPAPER_SEARCH_HOST", host);
+                page = OpenCategory("Winter");
+                Assert.Empty(Tiles(page));
+                listener.Stop();
             }
             finally
             {

@@ -70,12 +70,15 @@ namespace HDWallpaper.Tests
         [Fact]
         public void DownloadSavesTheRawImageAsTestAndToastsTheOutcome()
         {
+            // A popup that was closed toasts no more.
+            OpenPhoto(OpenCategory("Landscapes"), "land-06");
             var popup = OpenPhoto(OpenCategory("Landscapes"), "land-06");
             var before = Output.Length;
 
             Phone.Tap(Find<Image>(popup, "btnDownload"));
             Until(() => Output.Substring(before).Contains("toast: File Saved Successfully."));
             Assert.Contains("toast: File downloading...", Output.Substring(before));
+            Assert.Single(Output.Substring(before).Split('\n'), line => line == "toast: File Saved Successfully.");
             Assert.Equal(Image("land-06", "raw"), File.ReadAllBytes(Path.Combine(Folder, "Test")));
 
             // A folder that is a file cannot be written: the platform reports a failed download.
@@ -103,6 +106,21 @@ namespace HDWallpaper.Tests
 
             Assert.Equal(Image("land-07", "full"), File.ReadAllBytes(Path.Combine(Folder, "wallpaper")));
             Assert.False(App.IsPopupOpen);
+
+            // A full image that cannot be fetched hides the loader and leaves the popup open.
+            var photo = $"{SearchHost}/photos/land-07/";
+            DBManager<WallpaperLike>.Instance.Insert(new WallpaperLike { id = "land-07", small = photo + "small.png", regular = photo + "regular.png", full = $"http://127.0.0.1:{FreePort()}/full.png" });
+            try
+            {
+                popup = OpenPhoto(OpenCategory("My Likes"), "land-07");
+                Phone.Tap(Find<Button>(popup, "LoginButton"));
+                Until(() => !popup.FindByName<ActivityIndicator>("Loader").IsVisible);
+                Assert.Same(popup, Ui(() => Phone.Top));
+            }
+            finally
+            {
+                DBManager<WallpaperLike>.Instance.DeleteById("land-07");
+            }
         }
 
         [Fact]
