@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using HDWallpaper.Platform;
 using Xamarin.Forms;
@@ -51,11 +52,18 @@ namespace HDWallpaper.Tests
             Phone.Scroll(end - 16);
             Assert.False(Ui(() => indicator.IsRunning));
 
-            Phone.Scroll(end - 15);
-            Assert.True(Ui(() => indicator.IsRunning));
-            // A scroll while page 2 loads must not ask for it again.
-            Phone.Scroll(end);
+            // One turn of the UI thread, so the load cannot end before the second scroll: a scroll
+            // while page 2 loads must not ask for it again.
+            Assert.True(Ui(() =>
+            {
+                Phone.Scroll(end - 15);
+                var loading = indicator.IsRunning;
+                Phone.Scroll(end);
+                return loading;
+            }));
             Until(() => !indicator.IsRunning);
+            // Time for a second request of page 2, had one been made, to be answered.
+            Thread.Sleep(300);
 
             Assert.Equal(PortraitPage1.Concat(new[] { "land-32", "land-33", "land-35", "land-36" }), Tiles(page));
         }
