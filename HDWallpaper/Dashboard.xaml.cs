@@ -24,47 +24,40 @@ namespace HDWallpaper
 
             items = new List<DashboardModel>();
 
-            List<DashboardModel> asList = new List<DashboardModel>();
-
             // "likes" is a reserved parameter: MainPage reads it from local storage instead of
             // searching, so keep this value in step with the checks there.
-            asList.Add(new DashboardModel { CategoryName = "My Likes", CategoryImage = "flower1.png", CommendParameter = "likes" });
+            items.Add(new DashboardModel { CategoryName = "My Likes", CategoryImage = "flower1.png", CommandParameter = "likes" });
 
-            asList.Add(new DashboardModel { CategoryName = "Landscapes", CategoryImage = "landscape.png", CommendParameter = "landscape" });
+            items.Add(new DashboardModel { CategoryName = "Landscapes", CategoryImage = "landscape.png", CommandParameter = "landscape" });
 
-            asList.Add(new DashboardModel { CategoryName = "Winter", CategoryImage = "winter.png", CommendParameter = "winter" });
+            items.Add(new DashboardModel { CategoryName = "Winter", CategoryImage = "winter.png", CommandParameter = "winter" });
 
-            asList.Add(new DashboardModel { CategoryName = "Mountains", CategoryImage = "mountain.png", CommendParameter = "mountain" });
+            items.Add(new DashboardModel { CategoryName = "Mountains", CategoryImage = "mountain.png", CommandParameter = "mountain" });
 
-            asList.Add(new DashboardModel { CategoryName = "Waterfall", CategoryImage = "waterfall.png", CommendParameter = "waterfall" });
+            items.Add(new DashboardModel { CategoryName = "Waterfall", CategoryImage = "waterfall.png", CommandParameter = "waterfall" });
 
-            asList.Add(new DashboardModel { CategoryName = "Island", CategoryImage = "island.png", CommendParameter = "island" });
+            items.Add(new DashboardModel { CategoryName = "Island", CategoryImage = "island.png", CommandParameter = "island" });
 
-            asList.Add(new DashboardModel { CategoryName = "Beaches", CategoryImage = "seascape.png", CommendParameter = "beach" });
+            items.Add(new DashboardModel { CategoryName = "Beaches", CategoryImage = "seascape.png", CommandParameter = "beach" });
 
-            asList.Add(new DashboardModel { CategoryName = "Gardens", CategoryImage = "garden.png", CommendParameter = "garden" });
+            items.Add(new DashboardModel { CategoryName = "Gardens", CategoryImage = "garden.png", CommandParameter = "garden" });
 
-            asList.Add(new DashboardModel { CategoryName = "Flowers", CategoryImage = "flower.png", CommendParameter = "flower" });
+            items.Add(new DashboardModel { CategoryName = "Flowers", CategoryImage = "flower.png", CommandParameter = "flower" });
 
-            asList.Add(new DashboardModel { CategoryName = "Town", CategoryImage = "cityscape.png", CommendParameter = "town" });
+            items.Add(new DashboardModel { CategoryName = "Town", CategoryImage = "cityscape.png", CommandParameter = "town" });
 
-            asList.Add(new DashboardModel { CategoryName = "Wildlife", CategoryImage = "wildlife.png", CommendParameter = "wildlife" });
+            items.Add(new DashboardModel { CategoryName = "Wildlife", CategoryImage = "wildlife.png", CommandParameter = "wildlife" });
 
             // The parameter is sent as the search query text, so it may differ from the display
             // name, as with "sea-life" here.
-            asList.Add(new DashboardModel { CategoryName = "Sealife", CategoryImage = "sea_life.png", CommendParameter = "sea-life" });
+            items.Add(new DashboardModel { CategoryName = "Sealife", CategoryImage = "sea_life.png", CommandParameter = "sea-life" });
 
-            asList.Add(new DashboardModel { CategoryName = "Dogs and Cats", CategoryImage = "dog_cat.png", CommendParameter = "cat-and-dog" });
+            items.Add(new DashboardModel { CategoryName = "Dogs and Cats", CategoryImage = "dog_cat.png", CommandParameter = "cat-and-dog" });
 
-            asList.Add(new DashboardModel { CategoryName = "Automobiles", CategoryImage = "automobile.png", CommendParameter = "vehicle" });
+            items.Add(new DashboardModel { CategoryName = "Automobiles", CategoryImage = "automobile.png", CommandParameter = "vehicle" });
 
             tapGestureRecognizer = new TapGestureRecognizer();
             tapGestureRecognizer.Tapped += TapGestureRecognizer_Tapped;
-
-            foreach (var item in asList)
-            {
-                items.Add(item);
-            }
 
             InitDashboard();
         }
@@ -78,7 +71,7 @@ namespace HDWallpaper
                 var image = new Image
                 {
                     Source = ImageSource.FromFile(item.CategoryImage),
-                    ClassId = $"{item.CommendParameter}${ item.CategoryName}",
+                    ClassId = $"{item.CommandParameter}${ item.CategoryName}",
                     HeightRequest = 250,
                     WidthRequest = 180
                 };
@@ -116,12 +109,12 @@ namespace HDWallpaper
         {
             try
             {
-                // item[0] is the search parameter and item[1] the page title, in the order written
+                // parts[0] is the search parameter and parts[1] the page title, in the order written
                 // when the tile was built.
-                var item = ((Image)sender).ClassId.Split(char.Parse("$"));
+                var parts = ((Image)sender).ClassId.Split('$');
                 // PushAsync is not awaited, so a failure inside navigation does not reach this
                 // catch.
-                Navigation.PushAsync(new MainPage(item[0],item[1]));
+                Navigation.PushAsync(new MainPage(parts[0],parts[1]));
             }
             catch (Exception ex)
             {

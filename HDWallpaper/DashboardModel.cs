@@ -7,6 +7,6 @@ namespace HDWallpaper
     {
         public string CategoryName { get; set; }
         public string CategoryImage { get; set; }
-        public string CommendParameter { get; set; }
+        public string CommandParameter { get; set; }
     }
 }
