@@ -11,7 +11,7 @@ namespace HDWallpaper
     public partial class MainPage : ContentPage
     {
         public string SearchParam { get; set; }
-        public ObservableCollection<Result> Wallpapers { get { return w; } }
+        public ObservableCollection<Result> Wallpapers { get { return wallpapers; } }
     
         /// <summary>
         /// {0} is the 1-based page number and {1} the category query; each page asks for up to 30
@@ -28,7 +28,7 @@ namespace HDWallpaper
         /// Every photo shown on this page; taps look photos up here by id, so each tile's ClassId
         /// must match an entry.
         /// </summary>
-        ObservableCollection<Result> w = new ObservableCollection<Result>();
+        ObservableCollection<Result> wallpapers = new ObservableCollection<Result>();
         private TapGestureRecognizer tapGestureRecognizer;
         public MainPage(string param,string title)
         {
@@ -92,7 +92,7 @@ namespace HDWallpaper
                         flexLayout.Children.Add(wrapLayout);
                        // Rebuilds a search Result from the stored fields so the popup handles
                        // liked and searched photos the same way.
-                       var lItem = new Result
+                       var liked = new Result
                        {
                             id = item.id,
                             height = item.height,
@@ -102,7 +102,7 @@ namespace HDWallpaper
                             description = item.description,
                             urls = new Urls { full = item.full, raw = item.raw, regular = item.regular, small = item.small, thumb = item.thumb }
                         };
-                    Wallpapers.Add(lItem);
+                    Wallpapers.Add(liked);
                 }
                 }
                 else
@@ -143,12 +143,12 @@ namespace HDWallpaper
         {
             activityIndicator.IsRunning = true;
             activityIndicator.IsVisible = true;
-            var qParam = string.Format(SearchUrl, index, SearchParam);
+            var url = string.Format(SearchUrl, index, SearchParam);
             try
             {
                 // The continuation runs on the UI thread because it adds views; its faults reach
                 // the catch below through the await.
-                await ServiceHandler.Get<Wallpaper>(qParam).ContinueWith(t =>
+                await ServiceHandler.Get<Wallpaper>(url).ContinueWith(t =>
                 {
                     if (t.IsFaulted)
                     {
@@ -164,8 +164,8 @@ namespace HDWallpaper
                             // Keeps only portrait photos with height above 4/3 of width, e.g.
                             // width 3000 gives 3000/3 + 3000 = 4000, so height must exceed 4000.
                             // Integer division rounds width/3 down.
-                            var val = (item.width / 3) + item.width;
-                            if (item.height > val)
+                            var minHeight = (item.width / 3) + item.width;
+                            if (item.height > minHeight)
                             {
                                 Image image = new Image
                                 {
