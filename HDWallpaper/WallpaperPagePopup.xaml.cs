@@ -24,8 +24,8 @@ namespace HDWallpaper
             this.Wallpaper = wall;
             // A stored row for this id means the wallpaper was liked earlier, so the button starts
             // as "like.png"; no row gives "disLike.png".
-            var isLike = DBManager<WallpaperLike>.Instance.GetById(wall.id);
-            btnLikeDisLike.Source = isLike == null ? "disLike.png" : "like.png"; 
+            var storedLike = DBManager<WallpaperLike>.Instance.GetById(wall.id);
+            btnLikeDisLike.Source = storedLike == null ? "disLike.png" : "like.png"; 
 
             WallpaperImage.Source = new System.Uri(this.Wallpaper.urls.regular);
             WallpaperImage.WidthRequest = App.ScreenWidth-42; 
@@ -36,8 +36,7 @@ namespace HDWallpaper
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            DependencyService.Get<IDownloadService>().DownloadCompleted +=
-                new EventHandler<DownloadCompletedEventArgs>(WallpaperPagePopup_DownloadCompleted);
+            DependencyService.Get<IDownloadService>().DownloadCompleted += WallpaperPagePopup_DownloadCompleted;
         }
 
         protected override void OnDisappearing()
@@ -59,8 +58,8 @@ namespace HDWallpaper
                 CloseImage.Rotation = 0;
                 CloseImage.Scale = 1;
                 CloseImage.Opacity = 1;
-                LoginButton.Scale = 1;
-                LoginButton.Opacity = 1;
+                SetWallpaperButton.Scale = 1;
+                SetWallpaperButton.Opacity = 1;
             }
             else
             {
@@ -71,8 +70,8 @@ namespace HDWallpaper
                 // With animation on, the set button and icons start small and invisible. The
                 // button grows back when the appear animation ends; the icons grow back once the
                 // image has loaded.
-                LoginButton.Scale = 0.3;
-                LoginButton.Opacity = 0;
+                SetWallpaperButton.Scale = 0.3;
+                SetWallpaperButton.Opacity = 0;
 
                 btnSharing.Scale = 0.3;
                 btnSharing.Opacity = 0;
@@ -91,8 +90,8 @@ namespace HDWallpaper
                 return;
 
             await Task.WhenAll(
-                LoginButton.ScaleTo(1, 250),
-                LoginButton.FadeTo(1, 250));
+                SetWallpaperButton.ScaleTo(1, 250),
+                SetWallpaperButton.FadeTo(1, 250));
         }
 
         protected override async Task OnDisappearingAnimationBeginAsync()
@@ -106,7 +105,7 @@ namespace HDWallpaper
             double currentHeight = FrameContainer.Height;
 
             await Task.WhenAll(
-                LoginButton.FadeTo(0, 250),
+                SetWallpaperButton.FadeTo(0, 250),
                 btnSharing.FadeTo(0, 250),
                 btnLikeDisLike.FadeTo(0, 250),
                 btnDownload.FadeTo(0, 250)
@@ -151,8 +150,8 @@ namespace HDWallpaper
             {
                 await Task.Run(() =>
                 {
-                    Stream streamA = ServiceHandler.GetStreamFromUrl(Wallpaper.urls.full);
-                    DependencyService.Get<IWallpaper>().SetWallpaper(streamA);
+                    Stream stream = ServiceHandler.GetStreamFromUrl(Wallpaper.urls.full);
+                    DependencyService.Get<IWallpaper>().SetWallpaper(stream);
                 });
             }
             catch (System.Exception ex)
@@ -191,12 +190,12 @@ namespace HDWallpaper
             // The tap toggles from the current image source, so the button image is the only
             // record of like state here; this relies on a file source rendering as "File:
             // like.png" when converted to a string.
-            var imatageName = btnLikeDisLike.Source.ToString() == "File: like.png" ? "disLike.png" : "like.png";
-            btnLikeDisLike.Source = imatageName;
+            var imageName = btnLikeDisLike.Source.ToString() == "File: like.png" ? "disLike.png" : "like.png";
+            btnLikeDisLike.Source = imageName;
 
             try
             {
-                if (imatageName.Equals("like.png"))
+                if (imageName.Equals("like.png"))
                 {
                     DBManager<WallpaperLike>.Instance.Insert(new WallpaperLike()
                     {
@@ -255,10 +254,10 @@ namespace HDWallpaper
                     using (var webClient = new WebClient())
                     {
                         //calling the downloadservice and saving the image
-                        var b = webClient.DownloadData(Wallpaper.urls.raw);
+                        var imageData = webClient.DownloadData(Wallpaper.urls.raw);
 
                         // The raw image bytes are saved under the fixed name "Test".
-                        DependencyService.Get<IDownloadService>().DownloadImage("Test", b);
+                        DependencyService.Get<IDownloadService>().DownloadImage("Test", imageData);
                     }
                 });
             }

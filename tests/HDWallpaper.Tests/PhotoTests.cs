@@ -100,7 +100,7 @@ namespace HDWallpaper.Tests
         {
             var popup = OpenPhoto(OpenCategory("Landscapes"), "land-07");
 
-            Phone.Tap(Find<Button>(popup, "LoginButton"));
+            Phone.Tap(Find<Button>(popup, "SetWallpaperButton"));
             Assert.True(Ui(() => Find<ActivityIndicator>(popup, "Loader").IsVisible));
             Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
 
@@ -113,7 +113,7 @@ namespace HDWallpaper.Tests
             try
             {
                 popup = OpenPhoto(OpenCategory("My Likes"), "land-07");
-                Phone.Tap(Find<Button>(popup, "LoginButton"));
+                Phone.Tap(Find<Button>(popup, "SetWallpaperButton"));
                 Until(() => !popup.FindByName<ActivityIndicator>("Loader").IsVisible);
                 Assert.Same(popup, Ui(() => Phone.Top));
             }
