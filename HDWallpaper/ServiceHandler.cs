@@ -22,15 +22,15 @@ namespace HDWallpaper
         /// </summary>
         public static async Task<T> Get<T>(string queryString)
         {
-            T deserializedString = default(T);
+            T result = default(T);
             using (HttpResponseMessage response = await _httpClient.GetAsync(queryString))
             {
                 if (response.IsSuccessStatusCode)
                 {
-                    deserializedString = JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
+                    result = JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
                 }
             }
-            return deserializedString;
+            return result;
         }
         /// <summary>
         /// Blocking download that buffers the whole body in memory before returning a stream over
